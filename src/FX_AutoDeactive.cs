@@ -1,0 +1,23 @@
+using UnityEngine;
+using System.Collections;
+
+public class FX_AutoDeactive : MonoBehaviour
+{
+    public bool deactiveByPool;
+    public string poolName;
+
+    IEnumerator Start()
+    {
+        // Waits one particle duration, then either returns to the named pool or simply
+        // deactivates.
+        yield return new WaitForSeconds(GetComponent<ParticleSystem>().duration);
+        if (deactiveByPool)
+        {
+            PathologicalGames.PoolManager.Pools[poolName].Despawn(transform);
+        }
+        else
+        {
+            this.gameObject.SetActive(false);
+        }
+    }
+}
