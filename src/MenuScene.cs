@@ -166,7 +166,7 @@ public class MenuScene : MonoBehaviourEx
 				FensanexController.instance.ResetRTVPlayer();
 			});
 			FensanexController.instance.ResetRTVPlayer();
-			FensanexController.instance.UpdateRTVPlayer(1, new gg<string>("Menu"));
+			FensanexController.instance.UpdateRTVPlayer(1, new Params<string>("Menu"));
 		}
 		isAcceptInput = true;
 		readyToExitImage.enabled = readyToExit;
@@ -174,7 +174,7 @@ public class MenuScene : MonoBehaviourEx
 
 	private void OnEnable()
 	{
-		TSOM.Instance.Analyze("onPageStart", new gh<string>("首页"));
+		TSOM.Instance.Analyze("onPageStart", new AnalyzeParams<string>("首页"));
 		State = "Start";
 	}
 
@@ -219,7 +219,7 @@ public class MenuScene : MonoBehaviourEx
 				chooseMapPanelTween = chooseMapPanel.GetComponent<RectTransform>().DOAnchorPos(Vector2.zero, 0.2f).SetAutoKill(false)
 					.OnComplete(delegate
 					{
-						TSOM.Instance.Analyze("onPageEnd", new gh<string>("首页"));
+						TSOM.Instance.Analyze("onPageEnd", new AnalyzeParams<string>("首页"));
 						State = "ChooseMap";
 						if ((bool)chooseMapFocusedGO)
 						{
@@ -241,7 +241,7 @@ public class MenuScene : MonoBehaviourEx
 			chooseMapTitleTween.PlayBackwards();
 			chooseMapPanelTween.PlayBackwards();
 			State = "Start";
-			TSOM.Instance.Analyze("onPageStart", new gh<string>("首页"));
+			TSOM.Instance.Analyze("onPageStart", new AnalyzeParams<string>("首页"));
 		}
 		else if (State == "ChooseCar")
 		{
@@ -275,10 +275,21 @@ public class MenuScene : MonoBehaviourEx
 
 	public void RegisteredCar(FensanexController.AuthProfile authProfile)
 	{
+		// The home slots are made inactive, so inactive children are searched too.
+		PlayerItemInHome playerItem = GetComponentsInChildren<PlayerItemInHome>(true).First((PlayerItemInHome x) => x.playerIndex == authProfile.index);
+		playerItem.gameObject.SetActive(value: true);
+		playerItem.username.text = authProfile.username;
+		playerItem.flag.sprite = carFlags[authProfile.index - 1];
+		if (!string.IsNullOrEmpty(authProfile.avatarUrl))
+		{
+			StartCoroutine(SetHttpImage(playerItem.avatar, authProfile.avatarUrl));
+		}
 	}
 
 	public void UnRegisteredCar(int i)
 	{
+		PlayerItemInHome playerItem = GetComponentsInChildren<PlayerItemInHome>(true).First((PlayerItemInHome x) => x.playerIndex == i);
+		playerItem.gameObject.SetActive(value: false);
 	}
 
 	private IEnumerator SetHttpImage(Image image, string url)
@@ -417,7 +428,7 @@ public class MenuScene : MonoBehaviourEx
 			{
 				if (chooseCarPanel.carItems[i].uiObject.name == chooseCarFocusedGO.name)
 				{
-					TSOM.Instance.Analyze("onEvent", new gd<string, string>("使用车辆", chooseCarPanel.carItems[i].Prefab.GetComponent<Car>().carID));
+					TSOM.Instance.Analyze("onEvent", new AnalyzeParams<string, string>("使用车辆", chooseCarPanel.carItems[i].Prefab.GetComponent<Car>().carID));
 				}
 			}
 			SceneManager.LoadScene("GameLoader");

@@ -172,7 +172,7 @@ public class PlayerController : MonoBehaviourEx
 
     public void ResetHasBeenControlled()
     {
-        hasBeenControlled = true;
+        hasBeenControlled = false;
         car.attachedCollider2D.enabled = false;
         // Alpha ping-pongs between its current value and 0.2 every 0.6 s with no end. Any
         // DOTween.Kill on the renderer stops it at alpha 1.
