@@ -675,7 +675,7 @@ namespace UnityEngine
             Time.frameCount = 0;
             Time.time = 0f;
             PlayerPrefs.s_values.Clear();
-            Input.s_history.Clear();
+            Input.s_keys = new FrameValues<int>();
             Resources.s_assets.Clear();
             Application.quitRequested = false;
             Random.Reseed();

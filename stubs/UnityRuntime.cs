@@ -95,60 +95,75 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// The host sets keys and mouse buttons; a change made during frame N (or between frames N and
-    /// N + 1) shows from frame N + 1 on, so GetKeyDown/GetKeyUp hold for that one frame.
+    /// Values set over the frames (keys here, and the input stand-ins' actions): the value in force
+    /// at frame F is the last one set before F, so a change made during frame N (or between frames N
+    /// and N + 1) shows from frame N + 1 on, and a press is "down" for that one frame.
     /// </summary>
-    public static class Input
+    internal class FrameValues<TKey>
     {
-        private const int MouseBase = 323;
-        internal static readonly Dictionary<int, List<(int frame, bool down)>> s_history = new Dictionary<int, List<(int, bool)>>();
+        private readonly Dictionary<TKey, List<(int frame, float value)>> m_history = new Dictionary<TKey, List<(int, float)>>();
 
-        public static void SetKey(KeyCode key, bool down)
+        public void Set(TKey key, float value)
         {
-            Set((int)key, down);
-        }
-
-        public static void SetMouseButton(int button, bool down)
-        {
-            Set(MouseBase + button, down);
-        }
-
-        public static bool GetKey(KeyCode key)
-        {
-            return IsDown((int)key, Time.frameCount);
-        }
-
-        public static bool GetKeyDown(KeyCode key)
-        {
-            return IsDown((int)key, Time.frameCount) && !IsDown((int)key, Time.frameCount - 1);
-        }
-
-        public static bool GetKeyUp(KeyCode key)
-        {
-            return !IsDown((int)key, Time.frameCount) && IsDown((int)key, Time.frameCount - 1);
-        }
-
-        public static bool GetMouseButtonDown(int button)
-        {
-            return GetKeyDown((KeyCode)(MouseBase + button));
-        }
-
-        private static void Set(int code, bool down)
-        {
-            if (!s_history.TryGetValue(code, out var history))
+            if (!m_history.ContainsKey(key))
             {
-                s_history[code] = history = new List<(int, bool)>();
+                m_history[key] = new List<(int, float)>();
             }
-            history.Add((Time.frameCount, down));
+            var history = m_history[key];
+            history.Add((Time.frameCount, value));
             while (history.Count > 2 && history[1].frame < Time.frameCount - 1)
             {
                 history.RemoveAt(0);
             }
         }
 
-        private static bool IsDown(int code, int frame)
+        public float At(TKey key, int frame)
         {
-            return s_history.TryGetValue(code, out var history) && history.LastOrDefault(x => x.frame < frame).down;
+            return m_history.TryGetValue(key, out var history) ? history.LastOrDefault(x => x.frame < frame).value : 0f;
+        }
+
+        public bool Down(TKey key)
+        {
+            return At(key, Time.frameCount) != 0f && At(key, Time.frameCount - 1) == 0f;
+        }
+
+        public bool Up(TKey key)
+        {
+            return At(key, Time.frameCount) == 0f && At(key, Time.frameCount - 1) != 0f;
+        }
+    }
+
+    /// <summary>
+    /// Keys and mouse buttons that the host sets.
+    /// </summary>
+    public static class Input
+    {
+        private const int MouseBase = 323;
+        internal static FrameValues<int> s_keys = new FrameValues<int>();
+
+        public static void SetKey(KeyCode key, bool down)
+        {
+            s_keys.Set((int)key, down ? 1f : 0f);
+        }
+
+        public static void SetMouseButton(int button, bool down)
+        {
+            SetKey((KeyCode)(MouseBase + button), down);
+        }
+
+        public static bool GetKeyDown(KeyCode key)
+        {
+            return s_keys.Down((int)key);
+        }
+
+        public static bool GetKeyUp(KeyCode key)
+        {
+            return s_keys.Up((int)key);
+        }
+
+        public static bool GetMouseButtonDown(int button)
+        {
+            return GetKeyDown((KeyCode)(MouseBase + button));
         }
     }
 
