@@ -22,18 +22,25 @@ namespace Rewired
         public static ControllerSet controllers { get; private set; } = new ControllerSet();
 
         /// <summary>
-        /// Nothing connects a controller here, so it is never raised.
+        /// Nothing connects a controller here, so no handler is kept.
         /// </summary>
-        public static event Action<ControllerStatusChangedEventArgs> ControllerConnectedEvent;
+        public static event Action<ControllerStatusChangedEventArgs> ControllerConnectedEvent
+        {
+            add
+            {
+            }
+            remove
+            {
+            }
+        }
 
         /// <summary>
-        /// For a fresh start (tests): drops players, controllers and handlers.
+        /// For a fresh start (tests): drops players and controllers.
         /// </summary>
         public static void Reset()
         {
             players = new PlayerSet();
             controllers = new ControllerSet();
-            ControllerConnectedEvent = null;
         }
 
         public class PlayerSet
