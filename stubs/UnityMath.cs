@@ -36,11 +36,6 @@ namespace UnityEngine
             return a.x * b.x + a.y * b.y;
         }
 
-        public static float Distance(Vector2 a, Vector2 b)
-        {
-            return (a - b).magnitude;
-        }
-
         public static float Angle(Vector2 from, Vector2 to)
         {
             float d = from.magnitude * to.magnitude;
@@ -165,7 +160,7 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// A full quaternion, though the 2D game only turns things about z.
+    /// A full quaternion product, though the 2D game only turns things about z.
     /// </summary>
     public struct Quaternion
     {
@@ -184,20 +179,13 @@ namespace UnityEngine
 
         public static Quaternion identity { get { return new Quaternion(0f, 0f, 0f, 1f); } }
 
-        public static Quaternion AngleAxis(float degrees, Vector3 axis)
-        {
-            Vector3 n = axis.normalized;
-            float half = degrees * Mathf.Deg2Rad * 0.5f;
-            float s = Mathf.Sin(half);
-            return new Quaternion(n.x * s, n.y * s, n.z * s, Mathf.Cos(half));
-        }
-
         /// <summary>
-        /// Unity's order: z first, then x, then y.
+        /// The 2D game turns things about z alone, so x and y are not used.
         /// </summary>
         public static Quaternion Euler(float x, float y, float z)
         {
-            return AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, new Vector3(0f, 0f, 1f));
+            float half = z * Mathf.Deg2Rad * 0.5f;
+            return new Quaternion(0f, 0f, Mathf.Sin(half), Mathf.Cos(half));
         }
 
         /// <summary>
@@ -255,7 +243,6 @@ namespace UnityEngine
         }
 
         public static Color white { get { return new Color(1f, 1f, 1f, 1f); } }
-        public static Color red { get { return new Color(1f, 0f, 0f, 1f); } }
 
         public static Color Lerp(Color a, Color b, float t)
         {
@@ -290,7 +277,6 @@ namespace UnityEngine
         public const float PI = (float)Math.PI;
         public const float Deg2Rad = PI / 180f;
         public const float Rad2Deg = 180f / PI;
-        public const float Infinity = float.PositiveInfinity;
 
         public static float Abs(float f) { return Math.Abs(f); }
         public static float Min(float a, float b) { return a < b ? a : b; }
@@ -302,8 +288,6 @@ namespace UnityEngine
         public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
         public static float Ceil(float f) { return (float)Math.Ceiling(f); }
         public static float Round(float f) { return (float)Math.Round(f); }
-        public static int RoundToInt(float f) { return (int)Math.Round(f); }
-        public static int FloorToInt(float f) { return (int)Math.Floor(f); }
 
         public static float Clamp(float value, float min, float max)
         {

@@ -112,6 +112,9 @@ namespace UnityEngine
         internal bool m_keptOnLoad;
         private bool m_activeSelf = true;
 
+        /// <summary>
+        /// A UI object asks for typeof(RectTransform), as in Unity.
+        /// </summary>
         public GameObject(string name = "GameObject", params Type[] components)
         {
             this.name = name;
@@ -119,10 +122,6 @@ namespace UnityEngine
             transform.m_gameObject = this;
             m_components.Add(transform);
             Engine.s_objects.Add(this);
-            foreach (var type in components.Where(x => !typeof(Transform).IsAssignableFrom(x)))
-            {
-                AddComponent(type);
-            }
         }
 
         public Transform transform { get { return (Transform)m_components[0]; } }
@@ -159,12 +158,7 @@ namespace UnityEngine
 
         public T AddComponent<T>() where T : Component
         {
-            return (T)AddComponent(typeof(T));
-        }
-
-        public Component AddComponent(Type type)
-        {
-            var component = (Component)Activator.CreateInstance(type);
+            var component = Activator.CreateInstance<T>();
             component.m_gameObject = this;
             m_components.Add(component);
             Engine.Added(component);
@@ -181,11 +175,6 @@ namespace UnityEngine
                 }
             }
             return default(T);
-        }
-
-        public T GetComponentInChildren<T>()
-        {
-            return GetComponentsInChildren<T>().FirstOrDefault();
         }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
@@ -297,11 +286,6 @@ namespace UnityEngine
         public T GetComponent<T>()
         {
             return m_gameObject.GetComponent<T>();
-        }
-
-        public T GetComponentInChildren<T>()
-        {
-            return m_gameObject.GetComponentInChildren<T>();
         }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
