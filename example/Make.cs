@@ -115,7 +115,7 @@ public static class Make
     /// </summary>
     public static GameObject Laser(Transform parent)
     {
-        var laser = Box("Laser", parent, 0, 0, 1, 12, true);
+        var laser = Box("Laser", parent, 0, 0, 1, 8, true);
         laser.gameObject.AddComponent<SpriteRenderer>().sprite = Art("Effects/Laser");
         laser.gameObject.AddComponent<Boundry>().dieType = "Destroy";
         laser.gameObject.SetActive(false);

@@ -210,7 +210,7 @@ public static class Scenes
         {
             var emitter = Make.Add<LaserEmitter>("LaserEmitter", arena);
             emitter.laser = Make.Laser(emitter.transform);
-            emitter.warningRange = Make.Box("WarningRange", emitter.transform, 0, 0, 2, 12, true, Make.Obstacles).gameObject;
+            emitter.warningRange = Make.Box("WarningRange", emitter.transform, 0, 0, 2, 8, true, Make.Obstacles).gameObject;
             emitter.warningRange.AddComponent<SpriteRenderer>().sprite = Make.Art("Effects/LaserWarning");
             emitter.warningRange.SetActive(false);
             emitter.preFX = Make.Add<ParticleSystem>("PreFX", emitter.transform, 0, 6);

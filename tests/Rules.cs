@@ -128,6 +128,25 @@ public class Rules : Game
     }
 
     [Fact]
+    public void Laser_WarningZoneBendsBotPaths()
+    {
+        Boot();
+        Pay("MAP_SCIFI");
+        Play("SciFi");
+        var zone = All<LaserEmitter>()[0].warningRange;
+        while (!zone.activeSelf)
+        {
+            Engine.Step();
+        }
+        float x = zone.transform.position.x;
+        Pathfinding.Path path = null;
+        Cars[1].GetComponent<Pathfinding.Seeker>().StartPath(new Vector3(x - 3, 0), new Vector3(x + 3, 0), p => path = p);
+        Engine.Step();
+        Assert.Contains(path.vectorPath, p => Mathf.Abs(p.y) > 4);
+        Assert.DoesNotContain(path.vectorPath, p => Mathf.Abs(p.x - x) < 1 && Mathf.Abs(p.y) < 4);
+    }
+
+    [Fact]
     public void SlowDown_OverlappingCallsRestoreStartValues()
     {
         Boot();
