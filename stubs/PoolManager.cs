@@ -79,10 +79,6 @@ namespace PathologicalGames
 
         private Transform Spawn(string prefabName, bool place, Vector3 position, Quaternion rotation)
         {
-            if (!m_factories.ContainsKey(prefabName))
-            {
-                throw new ArgumentException("Pool " + poolName + " has no prefab " + prefabName);
-            }
             List<Transform> instances = m_instances[prefabName];
             instances.RemoveAll(t => t == null);
             Transform instance = instances.Find(t => !t.gameObject.activeSelf);
