@@ -75,6 +75,12 @@ public static class Host
                 Input.SetKey(key, false);
                 Engine.Step();
                 break;
+            case "click":
+                Input.SetMouseButton(0, true);
+                Engine.Step();
+                Input.SetMouseButton(0, false);
+                Engine.Step();
+                break;
             case "select":
                 var control = UnityEngine.Object.FindObjectsOfType<Selectable>().FirstOrDefault(s => s.name == a[1]);
                 if (control == null)

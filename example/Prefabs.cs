@@ -10,6 +10,15 @@ using UnityEngine.UI;
 /// </summary>
 public static class Prefabs
 {
+    // Each car's normalSpeed, turnSpeed and impactForce, in CarAppearances order after None.
+    static readonly (float, float, float)[] s_performance =
+    {
+        (25, 180, 15), (27, 160, 12), (22, 210, 11), (24, 170, 16),
+        (20, 220, 10), (26, 190, 13), (23, 200, 14), (28, 150, 17),
+        (33, 240, 21), (36, 235, 19), (31, 280, 18), (32, 250, 23),
+        (30, 290, 20), (35, 260, 22), (34, 270, 24), (38, 230, 25),
+    };
+
     /// <summary>
     /// Every pool a round spawns from.
     /// </summary>
@@ -61,9 +70,9 @@ public static class Prefabs
         var body = go.AddComponent<Rigidbody2D>();
         body.mass = 1;
         body.drag = 3;
-        body.angularDrag = 5;
         var car = go.AddComponent<Car>();
         car.appearance = appearance;
+        (car.normalSpeed, car.turnSpeed, car.impactForce) = s_performance[(int)appearance - 1];
         car.zoomEffect = Make.Renderer("ZoomEffect", "Effects/Zoom", go.transform, 0, -0.6f).gameObject;
         car.zoomEffect.SetActive(false);
         car.dustEffect = Make.Add<ParticleSystem>("DustEffect", go.transform, 0, -0.5f);

@@ -32,6 +32,9 @@ public class ChooseCarPanel : MonoBehaviour
     // Use this for initialization
     void Start()
     {
+        index1P = 0;
+        index2P = -1;
+
         RefreshState();
 
         player1PInput = ReInput.players.GetPlayer(1);
@@ -40,9 +43,6 @@ public class ChooseCarPanel : MonoBehaviour
         EventSystem.current.SetSelectedGameObject(carItems[index1P].uiObject.gameObject);
 
         RefreshCarPerformance();
-
-        index1P = 0;
-        index2P = -1;
     }
 
     // Update is called once per frame

@@ -302,8 +302,8 @@ public class GameFlowManager: SingletonEx<GameFlowManager>
         var carC = whichCar.GetComponent<Car>();
         carC.carID = authProfile.username;
 
-        // The floating player mark is created once per controller and reused when the player
-        // rejoins.
+        // A controller whose mark was despawned when its player left gets a new one; a mark it still
+        // holds (hidden while the car was dead) is reused.
         if(playerController.playerIndexMark == null)
         {
             var imageMark = PoolManager.Pools["UIElements"].Spawn("PlayerIndexMark").gameObject;

@@ -178,6 +178,16 @@ public class MenuScene : MonoBehaviourEx
 		State = "Start";
 	}
 
+	private void OnDestroy()
+	{
+		// The controller outlives the menu, so the listeners the menu added go with it.
+		if (FensanexController.instance != null)
+		{
+			FensanexController.instance.onPlayerJoin.RemoveAllListeners();
+			FensanexController.instance.onPlayerLeave.RemoveAllListeners();
+		}
+	}
+
 	private void Update()
 	{
 		if (!isAcceptInput)
@@ -404,6 +414,10 @@ public class MenuScene : MonoBehaviourEx
 			if (ChooseCarPanel.index2P != -1)
 			{
 				GameFlowManager.appearance2P = chooseCarPanel.carItems[ChooseCarPanel.index2P].Prefab.GetComponent<Car>().appearance;
+			}
+			else
+			{
+				GameFlowManager.appearance2P = default(CarAppearances);
 			}
 			// Index 0 to 3 maps to a scene name. Any other index leaves GameLoader.nextScene
 			// unchanged.

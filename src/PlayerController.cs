@@ -85,6 +85,7 @@ public class PlayerController : MonoBehaviourEx
         if (playerIndexMark != null && playerIndexMark.activeSelf)
         {
             PathologicalGames.PoolManager.Pools["UIElements"].Despawn(playerIndexMark.transform);
+            playerIndexMark = null;
         }
     }
 

@@ -8,12 +8,10 @@ using UnityEngine;
 [RequireComponent(typeof(Car))]
 public class TargetCarrier : MonoBehaviour
 {
-    private const string TimerName = "FlagHasBeenCarried";
-
     /// <summary>
     /// At most one car carries the flag at a time.
     /// </summary>
-    private static TargetCarrier m_carrier;
+    private static TargetCarrier carrier;
 
     public float carryTime = 3f;
 
@@ -29,29 +27,29 @@ public class TargetCarrier : MonoBehaviour
     {
         // A blocked car (in the countdown, or once time is up) is not in play, so a flag it touches
         // after the round has ended can't score on the results board.
-        if (m_carrier == this || !car.isAlive || car.isBlocking || other.transform != SingletonEx<TargetSpawner>.instance.currentTarget)
+        if (carrier == this || !car.isAlive || car.isBlocking || other.transform != SingletonEx<TargetSpawner>.instance.currentTarget)
         {
             return;
         }
 
-        m_carrier = this;
+        carrier = this;
         // Every bot now chases this car, and this car's own AI heads for the arena centre.
         SingletonEx<GameFlowManager>.instance.target = gameObject;
         // Creating the timer again restarts it for the new carrier.
         ActionTimerManager.Create((name) =>
         {
-            m_carrier = null;
+            carrier = null;
             GetComponent<ScoreCounter>().snatchFlagCount++;
             RespawnTarget();
         }, (remainTime) =>
         {
-        }, carryTime, TimerName);
+        }, carryTime, "FlagHasBeenCarried");
     }
 
     private void LateUpdate()
     {
         // The flag rides on its carrier.
-        if (m_carrier == this)
+        if (carrier == this)
         {
             SingletonEx<TargetSpawner>.instance.currentTarget.position = transform.position;
         }
@@ -59,17 +57,17 @@ public class TargetCarrier : MonoBehaviour
 
     private void OnDying()
     {
-        if (m_carrier == this)
+        if (carrier == this)
         {
-            m_carrier = null;
-            ActionTimerManager.Cancel(TimerName);
+            carrier = null;
+            ActionTimerManager.Cancel("FlagHasBeenCarried");
             RespawnTarget();
         }
     }
 
     private void OnGameReset()
     {
-        m_carrier = null;
+        carrier = null;
     }
 
     private static void RespawnTarget()

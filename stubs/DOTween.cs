@@ -40,7 +40,7 @@ namespace DG.Tweening
         // Kills every tween running on its own (not inside a sequence) whose target is this object.
         public static void Kill(object target)
         {
-            if (target == null || m_manager == null)
+            if (m_manager == null)
             {
                 return;
             }
@@ -415,12 +415,12 @@ namespace DG.Tweening
 
         public static bool IsActive(this Tween t)
         {
-            return t != null && t.Alive;
+            return t.Alive;
         }
 
         public static void PlayBackwards(this Tween t)
         {
-            if (t != null && t.Alive)
+            if (t.Alive)
             {
                 t.DoPlayBackwards();
             }
@@ -428,7 +428,7 @@ namespace DG.Tweening
 
         public static CustomYieldInstruction WaitForCompletion(this Tween t)
         {
-            return t == null ? null : new WaitForTween(t);
+            return new WaitForTween(t);
         }
 
         private class WaitForTween : CustomYieldInstruction

@@ -38,6 +38,7 @@ namespace PathologicalGames
 
         private readonly Dictionary<string, Func<GameObject>> m_factories = new Dictionary<string, Func<GameObject>>();
         private readonly Dictionary<string, List<Transform>> m_instances = new Dictionary<string, List<Transform>>();
+        private readonly HashSet<Transform> m_spawned = new HashSet<Transform>();
 
         public void AddPrefab(string prefabName, Func<GameObject> factory)
         {
@@ -56,9 +57,10 @@ namespace PathologicalGames
             return Spawn(prefabName, true, position, rotation);
         }
 
+        // A spawned instance goes back whether or not it is shown; any other is left alone.
         public void Despawn(Transform instance)
         {
-            if (instance == null || !instance.gameObject.activeSelf)
+            if (!m_spawned.Remove(instance))
             {
                 return;
             }
@@ -80,8 +82,7 @@ namespace PathologicalGames
         private Transform Spawn(string prefabName, bool place, Vector3 position, Quaternion rotation)
         {
             List<Transform> instances = m_instances[prefabName];
-            instances.RemoveAll(t => t == null);
-            Transform instance = instances.Find(t => !t.gameObject.activeSelf);
+            Transform instance = instances.Find(t => !m_spawned.Contains(t));
             if (instance != null)
             {
                 if (place)
@@ -106,6 +107,7 @@ namespace PathologicalGames
                 });
                 instances.Add(instance);
             }
+            m_spawned.Add(instance);
             instance.gameObject.SendMessage("OnSpawned", this, SendMessageOptions.DontRequireReceiver);
             return instance;
         }

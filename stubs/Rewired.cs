@@ -11,8 +11,7 @@ namespace Rewired
 {
     public enum ControllerType
     {
-        Joystick,
-        Custom
+        Joystick
     }
 
     public static class ReInput
@@ -60,7 +59,6 @@ namespace Rewired
         public class ControllerSet
         {
             private readonly Dictionary<int, CustomController> m_custom = new Dictionary<int, CustomController>();
-            internal readonly Dictionary<Joystick, Player> m_owners = new Dictionary<Joystick, Player>();
 
             public IList<Joystick> Joysticks { get; } = new List<Joystick>();
 
@@ -92,7 +90,7 @@ namespace Rewired
 
         public Player()
         {
-            controllers = new PlayerControllers { m_player = this };
+            controllers = new PlayerControllers();
         }
 
         public PlayerControllers controllers { get; }
@@ -133,14 +131,9 @@ namespace Rewired
 
     public class PlayerControllers
     {
-        internal Player m_player;
-
-        /// <summary>
-        /// A joystick has one owner at a time.
-        /// </summary>
+        // Input here is set on a player directly, so which player owns a joystick changes nothing.
         public void AddController(Joystick joystick, bool removeFromOtherPlayers)
         {
-            ReInput.controllers.m_owners[joystick] = m_player;
         }
     }
 

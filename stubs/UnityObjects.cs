@@ -10,7 +10,6 @@ namespace UnityEngine
 {
     public enum SendMessageOptions
     {
-        RequireReceiver,
         DontRequireReceiver
     }
 
@@ -79,14 +78,7 @@ namespace UnityEngine
 
         public static void Destroy(Object obj)
         {
-            if (obj is GameObject go)
-            {
-                go.DestroyTree();
-            }
-            else if (obj is Component c)
-            {
-                c.gameObject.RemoveComponent(c);
-            }
+            ((GameObject)obj).DestroyTree();
         }
 
         public static void DontDestroyOnLoad(Object obj)
@@ -191,46 +183,30 @@ namespace UnityEngine
             return found.ToArray();
         }
 
-        public void SendMessage(string methodName, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        public void SendMessage(string methodName, SendMessageOptions options)
         {
-            Send(methodName, null, false, options);
+            Send(methodName, null, false);
         }
 
-        public void SendMessage(string methodName, object value, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
-            Send(methodName, value, true, options);
+            Send(methodName, value, true);
         }
 
         /// <summary>
         /// Reaches every component with the method, private ones too; a value goes to a
         /// one-parameter method, else a parameterless one is called.
         /// </summary>
-        private void Send(string methodName, object value, bool hasValue, SendMessageOptions options)
+        private void Send(string methodName, object value, bool hasValue)
         {
-            bool received = false;
             foreach (var c in m_components.ToList())
             {
                 var method = (hasValue ? Engine.FindMethod(c.GetType(), methodName, 1) : null) ?? Engine.FindMethod(c.GetType(), methodName, 0);
                 if (method != null)
                 {
-                    received = true;
                     Engine.Call(c, method, method.GetParameters().Length == 1 ? new[] { value } : null);
                 }
             }
-            if (!received && options == SendMessageOptions.RequireReceiver)
-            {
-                Debug.LogError("SendMessage " + methodName + " has no receiver on " + name);
-            }
-        }
-
-        internal void RemoveComponent(Component c)
-        {
-            if (c is MonoBehaviour mb)
-            {
-                Engine.Retire(mb, activeInHierarchy);
-            }
-            c.m_destroyed = true;
-            m_components.Remove(c);
         }
 
         internal void DestroyTree()
@@ -323,19 +299,9 @@ namespace UnityEngine
             set { m_localPosition = value; }
         }
 
-        public Quaternion localRotation
-        {
-            get { return m_localRotation; }
-            set { m_localRotation = value; }
-        }
-
         public Vector3 localScale { get; set; } = Vector3.one;
 
-        public Transform parent
-        {
-            get { return m_parent; }
-            set { SetParent(value); }
-        }
+        public Transform parent { get { return m_parent; } }
 
         public Transform root { get { return m_parent is null ? this : m_parent.root; } }
 
@@ -504,7 +470,6 @@ namespace UnityEngine
         internal MonoBehaviour m_owner;
         internal IEnumerator m_routine;
         internal string m_methodName;
-        internal readonly Stack<IEnumerator> m_stack = new Stack<IEnumerator>();
         internal object m_wait;
         internal float m_resumeAt;
         internal int m_frame;
@@ -843,7 +808,6 @@ namespace UnityEngine
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
         {
             var co = new Coroutine { m_owner = owner, m_routine = routine, m_methodName = methodName };
-            co.m_stack.Push(routine);
             owner.m_coroutines.Add(co);
             Advance(co);
             return co;
@@ -861,39 +825,24 @@ namespace UnityEngine
         private static void Advance(Coroutine co)
         {
             co.m_frame = Time.frameCount;
-            while (co.m_stack.Count > 0)
+            bool more;
+            try
             {
-                bool more;
-                try
-                {
-                    more = co.m_stack.Peek().MoveNext();
-                }
-                catch (Exception e)
-                {
-                    Console.WriteLine("[exception] " + e);
-                    more = false;
-                    co.m_stack.Clear();
-                }
-                if (co.m_done)
-                {
-                    return;
-                }
-                if (!more)
-                {
-                    if (co.m_stack.Count > 0)
-                    {
-                        co.m_stack.Pop();
-                    }
-                    continue;
-                }
-                var current = co.m_stack.Peek().Current;
-                if (current is IEnumerator nested)
-                {
-                    co.m_stack.Push(nested);
-                    continue;
-                }
-                co.m_wait = current;
-                if (current is WaitForSeconds wait)
+                more = co.m_routine.MoveNext();
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine("[exception] " + e);
+                more = false;
+            }
+            if (co.m_done)
+            {
+                return;
+            }
+            if (more)
+            {
+                co.m_wait = co.m_routine.Current;
+                if (co.m_wait is WaitForSeconds wait)
                 {
                     co.m_resumeAt = Time.time + wait.m_seconds;
                 }
@@ -914,7 +863,6 @@ namespace UnityEngine
                 bool ready = endOfFrame || (co.m_frame < Time.frameCount && (co.m_wait switch
                 {
                     WaitForSeconds _ => Time.time >= co.m_resumeAt - Epsilon,
-                    Coroutine other => other.m_done,
                     CustomYieldInstruction custom => !custom.keepWaiting,
                     _ => true
                 }));

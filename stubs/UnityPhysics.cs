@@ -52,8 +52,6 @@ namespace UnityEngine
 
         public float drag { get; set; }
 
-        public float angularDrag { get; set; } = 0.05f;
-
         /// <summary>
         /// Degrees about z, the transform's own rotation.
         /// </summary>
@@ -83,13 +81,8 @@ namespace UnityEngine
         internal void Integrate(float dt)
         {
             velocity = (velocity + m_force / mass * dt) * (1f / (1f + drag * dt));
-            angularVelocity *= 1f / (1f + angularDrag * dt);
             m_force = Vector2.zero;
             transform.position += (Vector3)(velocity * dt);
-            if (angularVelocity != 0f)
-            {
-                rotation += angularVelocity * dt;
-            }
         }
     }
 
@@ -100,9 +93,7 @@ namespace UnityEngine
 
         public bool isTrigger { get; set; }
 
-        public Vector2 offset { get; set; }
-
-        internal Vector2 center { get { return (Vector2)transform.position + offset; } }
+        internal Vector2 center { get { return transform.position; } }
 
         internal bool live { get { return !m_destroyed && enabled && gameObject.activeInHierarchy; } }
 

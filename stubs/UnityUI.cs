@@ -32,6 +32,7 @@ namespace UnityEngine
 
         public void PlayOneShot(AudioClip clip)
         {
+            Console.WriteLine("[sound] " + clip.name);
         }
     }
 

@@ -54,7 +54,7 @@ public abstract class Game : IDisposable
 
     protected static void Run(params string[] lines) => Array.ForEach(lines, Host.Execute);
 
-    protected static void Pay(string product, bool paid = true) => TSOM.Instance.AnswerPay(new PayParams { productId = "DODGEM_" + product }, paid);
+    protected static void Pay(string product) => TSOM.Instance.AnswerPay(new PayParams { productId = "DODGEM_" + product }, true);
 
     protected static void ToMaps() => Run("wait 0.5", "key 10", "wait 0.5");
 

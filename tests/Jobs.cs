@@ -51,7 +51,7 @@ public class Jobs : Game
     }
 
     [Fact]
-    public void J04_CarChoice_MarkersBarsBackAndSubmit()
+    public void J04_CarChoice_MarkersBarsBackSubmitSecondVisit()
     {
         Boot();
         ToCars();
@@ -59,11 +59,20 @@ public class Jobs : Game
         Run("key RightArrow", "wait 1", "tap 2 Confrim", "axis 2 UIHorizontal 1", "wait 0.1", "axis 2 UIHorizontal 0");
         Assert.Equal((1, 3), (ChooseCarPanel.index1P, ChooseCarPanel.index2P));
         Assert.Equal((At(panel.carItems[1].uiObject), At(panel.carItems[3].uiObject)), (At(panel.CarMark1P), At(panel.CarMark2P)));
-        Assert.Equal(0.7f, panel.carPerformance1P.speedBar.progressValue, 3);
+        var bars = panel.carPerformance1P;
+        Assert.Equal("0.7 0.3 0.5", $"{bars.speedBar.progressValue:0.###} {bars.steerBar.progressValue:0.###} {bars.impactBar.progressValue:0.###}");
         Run("tap 1 Back", "wait 0.5", "select Park", "submit", "wait 0.5", "select Orange", "submit", "wait 0.1");
         Assert.Equal((CarAppearances.Orange, CarAppearances.Green), (GameFlowManager.appearance1P, GameFlowManager.appearance2P));
         Assert.Equal(("Park", "GameLoader"), (GameLoader.nextScene, Scene));
         Assert.Contains("[analytics] onEvent 使用车辆", Log);
+        Run("wait 28.4", "tap 1 Back", "tap 1 Back", "wait 0.5", "click", "wait 0.5");
+        Assert.Equal(Vector2.zero, At(Menu.chooseMapPanel));
+        Run("select Park", "submit", "wait 0.5");
+        panel = Menu.chooseCarPanel;
+        Assert.Equal((0, -1, panel.carItems[0].uiObject.gameObject), (ChooseCarPanel.index1P, ChooseCarPanel.index2P, UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject));
+        Assert.Equal(0.6f, panel.carPerformance1P.targetImpactValue, 3);
+        Run("submit", "wait 4.2");
+        Assert.Equal((CarAppearances.None, 1), (GameFlowManager.appearance2P, Cars.Count(c => c.GetComponent<PlayerController>().enabled)));
     }
 
     [Fact]
@@ -112,7 +121,7 @@ public class Jobs : Game
         Assert.Equal("Player One,Player Two,Red Bot,Green Bot,Lightblue Bot,Blue Bot,Purple Bot,Black Bot", string.Join(",", cars.Select(c => c.carID)));
         Assert.Equal((CarAppearances.Orange, CarAppearances.Yellow), (cars[0].appearance, cars[1].appearance));
         Assert.Equal(new[] { 1, 2 }, cars.Select(c => c.GetComponent<PlayerController>()).Where(p => p.enabled).Select(p => p.playerIndex));
-        Assert.All(cars, c => Assert.Equal(tuning, $"{c.normalSpeed:0.#} {c.turnSpeed:0.#} {c.impactForce:0.#}"));
+        Assert.Equal(tuning, $"{cars[2].normalSpeed:0.#} {cars[2].turnSpeed:0.#} {cars[2].impactForce:0.#}");
         Run("wait 2.8");
         Assert.True(ActionTimerManager.instance.tokens.Count == 0 && cars.All(c => c.isBlocking));
         Run("wait 0.2");
@@ -156,7 +165,7 @@ public class Jobs : Game
         c[4].isZooming = true;
         c[5].transform.position = c[4].transform.position + Vector3.up * 0.9f;
         Engine.Step();
-        Assert.Equal("15 -15 25.5", $"{c[3].attachedRigidbody2D.velocity.x:0.#} {c[2].attachedRigidbody2D.velocity.x:0.#} {c[5].attachedRigidbody2D.velocity.y:0.#}");
+        Assert.Equal("11 -16 17", $"{c[3].attachedRigidbody2D.velocity.x:0.#} {c[2].attachedRigidbody2D.velocity.x:0.#} {c[5].attachedRigidbody2D.velocity.y:0.#}");
         Run("wait 0.5");
         c[3].Die("Crash");
         Assert.Equal(500, Sc(c[2]).score);
@@ -212,7 +221,7 @@ public class Jobs : Game
         Play(map);
         Run("wait 3");
         var edge = Cars[2];
-        edge.transform.position = new Vector3(10.2f, 0);
+        edge.transform.position = new Vector3(10.2f, 0, 0);
         Run("wait 0.1");
         Assert.Equal((edgeDeath == null, edgeDeath == "IceCrash"), (edge.isAlive, edge.transform.localScale.x == 0));
         bool warned = false;
@@ -226,7 +235,7 @@ public class Jobs : Game
         var car = Cars.Skip(3).First(x => x.isAlive);
         car.transform.position = hit != null ? hit.transform.position : car.transform.position;
         Engine.Step();
-        Assert.Equal((hazard != null, hazard is not ("Missile" or "Laser"), hazard == "Missile" ? 0f : 1f, hazard == "IceBall" ? 6f : 25f), (warned, car.isAlive, car.transform.localScale.x, Mathf.Round(car.normalSpeed)));
+        Assert.Equal((hazard != null, hazard is not ("Missile" or "Laser"), hazard == "Missile" ? 0f : 1f, hazard == "IceBall" ? 6f : 24f), (warned, car.isAlive, car.transform.localScale.x, Mathf.Round(car.normalSpeed)));
     }
 
     [Fact]
@@ -278,12 +287,12 @@ public class Jobs : Game
     }
 
     [Fact]
-    public void J14_PhonePlayers_TakeCarsInRoundLeaveHandsBack()
+    public void J14_PhonePlayers_TakeCarsInRoundLeaveHandsBackRejoin()
     {
         Boot(true);
-        Run("wait 0.5", "join 1 Alice", "join 2 Bob");
+        Run("wait 0.5", "join 1 Alice");
         ToCars();
-        Run("submit", "wait 4.2");
+        Run("submit", "wait 1", "join 2 Bob", "wait 3.2");
         var c = Cars;
         Assert.Equal(("Alice", "Bob", false, 1), (c[0].carID, c[1].carID, c[0].GetComponent<AIController>().enabled, Lines("player 1 shows Game")));
         Run("wait 4", "join 3 Carol");
@@ -291,6 +300,8 @@ public class Jobs : Game
         Assert.Equal(("Carol", 3, true, false, 1, 3), (c[2].carID, carol.playerIndex, carol.enabled, c[2].GetComponent<AIController>().enabled, Lines("player 3 shows Game"), All<PlayersInfoItem>().Length));
         Run("leave 3", "wait 0.1");
         Assert.Equal((false, true, 2), (carol.enabled, c[2].GetComponent<AIController>().enabled, All<PlayersInfoItem>().Length));
+        Run("join 4 Dave", "join 3 Carol", "wait 0.1");
+        Assert.Equal(c.Take(4).Select(x => x.name).Order(), All<GameObjectTracker>().Select(m => m.target.name).Order());
     }
 
     [Fact]
@@ -324,8 +335,9 @@ public class Jobs : Game
         Assert.True(guide.guideLeft.color.a > 0.8f && guide.guideRight.color.a == 0 && PlayerPrefs.GetString("Guide") == "True");
         Run("wait 3");
         Assert.True(guide.guideRight.color.a > 0.8f && guide.guideLeft.color.a == 0);
-        Cars[3].Die("Crash");
-        Cars[4].Die("IceCrash");
+        var effects = PathologicalGames.PoolManager.Pools["Effects"];
+        effects.Spawn("Explosion", Vector3.zero, Quaternion.identity);
+        effects.Spawn("Skull", Vector3.zero, Quaternion.identity);
         Assert.Equal((true, 1), (Shows("Explosion"), All<FX_AutoDeactive>().Length));
         Run("wait 1.1");
         Assert.Equal((false, 0), (Shows("Explosion"), All<FX_AutoDeactive>().Length));

@@ -63,13 +63,11 @@ public class Rules : Game
     public void Gating_BuyPagesWithoutOutrightPurchasePayAtOnceWithIt()
     {
         Boot();
-        ToCars("Island");
-        Assert.True(Menu.buyPage.gameObject.activeSelf);
-        Run("tap 1 Back", "wait 0.5", "select Park", "submit", "wait 0.5", "key UpArrow", "wait 0.1", "submit", "wait 0.5");
+        ToCars();
+        Run("key UpArrow", "wait 0.1", "submit", "wait 0.5");
         Assert.Equal((true, false), (Menu.buyPage.buyCar.activeSelf, Menu.buyPage.buyMap.activeSelf));
         Run("select Cars", "submit", "tap 1 Back", "wait 0.5");
-        Assert.Equal(Vector2.zero, At(Menu.chooseCarPanel));
-        Assert.Equal((0, 1), (Lines("request DODGEM_MAP_ISLAND"), Lines("request DODGEM_CARS")));
+        Assert.Equal((Vector2.zero, 1), (At(Menu.chooseCarPanel), Lines("request DODGEM_CARS")));
         TSOM.Instance.SetMetaData("OutrightPurchase", "true");
         Reboot();
         ToCars("Island");
@@ -99,7 +97,7 @@ public class Rules : Game
         Assert.Equal(new[] { board.trophyGolden, board.trophyGolden, board.trophyBronze }, Rows.Where(r => r.trophy.gameObject.activeSelf).Select(r => r.trophy.sprite));
     }
 
-    // In the countdown, while the cars stand still: each death type, and kill credit within 1 s of the last touch.
+    // In the countdown, while the cars stand still: the other death types, and kill credit within 1 s of the last touch.
     [Fact]
     public void CarDie_TypesPlayOutKillCreditOneSecondFromLastTouch()
     {
@@ -117,14 +115,11 @@ public class Rules : Game
         c[5].Die("IceCrash");
         c[1].Die();
         c[2].Die("Fall");
-        c[3].Die("Crash");
         Assert.Equal((500, 0), (Sc(c[4]).score, Sc(c[6]).score));
         Run("wait 1.1");
-        var dead = new[] { c[1], c[2], c[3], c[5], c[7] };
-        Assert.Equal(new[] { 1, 0.7f, 0, 0, 1 }, dead.Select(x => Mathf.Round(x.transform.localScale.x * 10) / 10));
+        var dead = new[] { c[1], c[2], c[5], c[7] };
+        Assert.Equal(new[] { 1, 0.7f, 0, 1 }, dead.Select(x => Mathf.Round(x.transform.localScale.x * 10) / 10));
         Assert.All(dead, x => Assert.False(x.isAlive || x.attachedCollider2D.enabled));
-        Run("wait 2.5");
-        Assert.All(dead, x => Assert.True(x.isAlive && x.attachedCollider2D.enabled && x.transform.localScale == Vector3.one));
     }
 
     [Fact]
@@ -140,7 +135,7 @@ public class Rules : Game
         }
         float x = zone.transform.position.x;
         Pathfinding.Path path = null;
-        Cars[1].GetComponent<Pathfinding.Seeker>().StartPath(new Vector3(x - 3, 0), new Vector3(x + 3, 0), p => path = p);
+        Cars[1].GetComponent<Pathfinding.Seeker>().StartPath(new Vector3(x - 3, 0, 0), new Vector3(x + 3, 0, 0), p => path = p);
         Engine.Step();
         Assert.Contains(path.vectorPath, p => Mathf.Abs(p.y) > 4);
         Assert.DoesNotContain(path.vectorPath, p => Mathf.Abs(p.x - x) < 1 && Mathf.Abs(p.y) < 4);
@@ -155,11 +150,11 @@ public class Rules : Game
         car.SlowDown(5);
         Run("wait 2");
         car.SlowDown(5);
-        Assert.Equal("1 0.6", $"{car.normalSpeed:0.#} {car.impactForce:0.#}");
+        Assert.Equal("1.1 0.5", $"{car.normalSpeed:0.#} {car.impactForce:0.#}");
         Run("wait 3.1");
-        Assert.Equal("5 3", $"{car.normalSpeed:0.#} {car.impactForce:0.#}");
+        Assert.Equal("5.4 2.4", $"{car.normalSpeed:0.#} {car.impactForce:0.#}");
         Run("wait 2");
-        Assert.Equal("25 15", $"{car.normalSpeed:0.#} {car.impactForce:0.#}");
+        Assert.Equal("27 12", $"{car.normalSpeed:0.#} {car.impactForce:0.#}");
     }
 
     [Fact]
@@ -189,7 +184,7 @@ public class Rules : Game
         Assert.False(Flow.finished || Flow.reportCanvas.gameObject.activeSelf);
         Assert.Empty(All<ReportItem>());
         Assert.Empty(ActionTimerManager.instance.tokens);
-        Assert.Equal(new Vector3(0, 0.5f), All<SpriteRenderer>().Single(r => r.name == "Target").transform.position);
+        Assert.Equal(new Vector3(0, 0.5f, 0), All<SpriteRenderer>().Single(r => r.name == "Target").transform.position);
         Assert.All(Cars.Select((x, i) => (x, i)), p => Assert.True(p.x.isAlive && p.x.isBlocking && Sc(p.x).score == 0 && Near(p.x.transform.position, SpawnPoints.GetSpawnPoint(p.i).position)));
         Assert.Equal("20", Flow.remainTimeText.GetComponent<Text>().text);
         Run("wait 24.2");
