@@ -110,18 +110,21 @@ public class Jobs : Game
     }
 
     [Theory]
-    [InlineData("Island", "25 180 18")]
-    [InlineData("Iceland", "30 216 15")]
-    public void J07_MatchSetup_CarsPlayersTuningCountdownTimer(string map, string tuning)
+    [InlineData("Island", 1f, 1f, 1.2f)]
+    [InlineData("Iceland", 1.2f, 1.2f, 1f)]
+    public void J07_MatchSetup_CarsPlayersTuningCountdownTimer(string map, float speed, float turn, float impact)
     {
         Boot();
         Pay("MAP_" + map.ToUpperInvariant());
-        Play(map, "key RightArrow", "wait 0.4", "tap 2 Confrim");
+        ToCars(map);
+        string Tuning(Car c, float s, float t, float i) => $"{c.normalSpeed * s:0.#} {c.turnSpeed * t:0.#} {c.impactForce * i:0.#}";
+        var plain = Menu.chooseCarPanel.carItems.Select(x => x.Prefab.GetComponent<Car>()).ToDictionary(x => x.appearance, x => Tuning(x, speed, turn, impact));
+        Run("key RightArrow", "wait 0.4", "tap 2 Confrim", "submit", "wait 4.2");
         var cars = Cars;
         Assert.Equal("Player One,Player Two,Red Bot,Green Bot,Lightblue Bot,Blue Bot,Purple Bot,Black Bot", string.Join(",", cars.Select(c => c.carID)));
         Assert.Equal((CarAppearances.Orange, CarAppearances.Yellow), (cars[0].appearance, cars[1].appearance));
         Assert.Equal(new[] { 1, 2 }, cars.Select(c => c.GetComponent<PlayerController>()).Where(p => p.enabled).Select(p => p.playerIndex));
-        Assert.Equal(tuning, $"{cars[2].normalSpeed:0.#} {cars[2].turnSpeed:0.#} {cars[2].impactForce:0.#}");
+        Assert.All(cars, c => Assert.Equal(plain[c.appearance], Tuning(c, 1, 1, 1)));
         Run("wait 2.8");
         Assert.True(ActionTimerManager.instance.tokens.Count == 0 && cars.All(c => c.isBlocking));
         Run("wait 0.2");
