@@ -60,26 +60,17 @@ public static class Host
                 ReInput.players.GetPlayer(int.Parse(a[1])).SetButton(a[2], a[0] == "press");
                 break;
             case "tap":
-                Execute($"press {a[1]} {a[2]}");
-                Engine.Step();
-                Execute($"release {a[1]} {a[2]}");
-                Engine.Step();
+                ForOneFrame(down => ReInput.players.GetPlayer(int.Parse(a[1])).SetButton(a[2], down));
                 break;
             case "axis":
                 ReInput.players.GetPlayer(int.Parse(a[1])).SetAxis(a[2], Number(a[3]));
                 break;
             case "key":
                 var key = Enum.Parse<KeyCode>(a[1]);
-                Input.SetKey(key, true);
-                Engine.Step();
-                Input.SetKey(key, false);
-                Engine.Step();
+                ForOneFrame(down => Input.SetKey(key, down));
                 break;
             case "click":
-                Input.SetMouseButton(0, true);
-                Engine.Step();
-                Input.SetMouseButton(0, false);
-                Engine.Step();
+                ForOneFrame(down => Input.SetMouseButton(0, down));
                 break;
             case "select":
                 var control = UnityEngine.Object.FindObjectsOfType<Selectable>().FirstOrDefault(s => s.name == a[1]);
@@ -124,6 +115,15 @@ public static class Host
                 Console.WriteLine($"unknown command: {line}");
                 break;
         }
+    }
+
+    // Down for one frame, then up for one.
+    static void ForOneFrame(Action<bool> set)
+    {
+        set(true);
+        Engine.Step();
+        set(false);
+        Engine.Step();
     }
 
     /// <summary>
