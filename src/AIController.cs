@@ -42,10 +42,19 @@ public class AIController : MonoBehaviour {
             AIlevel = 2;
         }
         // Re-plan after every graph rescan so the path matches the new graph.
-        AstarPath.OnLatePostScan += (ap) => { Reseek(); };
+        AstarPath.OnLatePostScan += OnLatePostScan;
         // Decides steering five times per second; FixedUpdate applies the last decision every
         // physics step.
         InvokeRepeating("UpdateRepeating", 0.0f, 0.2f);
+    }
+
+    // The scan event is static, so a destroyed car must leave it.
+    void OnDestroy() {
+        AstarPath.OnLatePostScan -= OnLatePostScan;
+    }
+
+    void OnLatePostScan(AstarPath ap) {
+        Reseek();
     }
 
     public void OnPathComplete (Path p) {

@@ -153,18 +153,21 @@ public class ChooseCarPanel : MonoBehaviour
 
     private void ProcessInput2P(float deltaTime)
     {
-        if (player2PInput.GetButtonDown("Confrim"))
+        if (index2P == -1 && player2PInput.GetButtonDown("Confrim"))
         {
             // A player who joins starts on slot 1, or on slot 2 if player 1 already holds slot 1.
             // "Confrim" must match the input action name exactly as spelled.
             index2P = index1P == 1 ? 2 : 1;
 
             CarMark2P.gameObject.SetActive(true);
+            CarMark2P.anchoredPosition = carItems[index2P].uiObject.anchoredPosition;
+            CarMark2P.GetChild(0).GetComponent<UnityEngine.UI.Image>().sprite = carItems[index2P].highlight_2p;
         }
 
         inputGap2P -= deltaTime;
 
-        if (inputGap2P > 0)
+        // The marker moves only once the second player has joined.
+        if (inputGap2P > 0 || index2P == -1)
         {
             return;
         }

@@ -6,7 +6,13 @@ public class FX_AutoDeactive : MonoBehaviour
     public bool deactiveByPool;
     public string poolName;
 
-    IEnumerator Start()
+    // A pooled effect is enabled again on every spawn, so the wait starts on each.
+    void OnEnable()
+    {
+        StartCoroutine(Deactive());
+    }
+
+    IEnumerator Deactive()
     {
         // Waits one particle duration, then either returns to the named pool or simply
         // deactivates.

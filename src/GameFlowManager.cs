@@ -261,7 +261,7 @@ public class GameFlowManager: SingletonEx<GameFlowManager>
         for(int i = 0; i < carCount; i++)
         {
             carGOs[i].transform.position = SpawnPoints.GetSpawnPoint(i).transform.position;
-            carGOs[i].transform.rotation = Quaternion.identity;
+            carGOs[i].transform.LookAt2D(Vector2.zero, Vector2.up);
             carGOs[i].SendMessage("OnGameReset", SendMessageOptions.DontRequireReceiver);
         }
         BGM.Play(Resources.Load<AudioClip>("Audios/BGM/BGM_Island"));
@@ -429,6 +429,7 @@ public class GameFlowManager: SingletonEx<GameFlowManager>
                         oneReportItem.rankValue.font = redFont;
                         oneReportItem.score.font = redFont;
                         oneReportItem.snatch.font = redFont;
+                        oneReportItem.trophy.gameObject.SetActive(true);
                         oneReportItem.trophy.sprite = reportCanvas.trophyGolden;
                     }
                     else
@@ -521,7 +522,7 @@ public class GameFlowManager: SingletonEx<GameFlowManager>
     /// </summary>
     IEnumerator SetHttpImage(Image image, string url)
     {
-        WWW www = new WWW (url);
+        using WWW www = new WWW (url);
         yield return www;
         Texture2D texture = www.texture;
         image.sprite = Sprite.Create(texture, new Rect(0 , 0 , texture.width , texture.height) , new Vector2(0.5f , 0.5f));

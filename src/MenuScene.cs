@@ -304,7 +304,7 @@ public class MenuScene : MonoBehaviourEx
 
 	private IEnumerator SetHttpImage(Image image, string url)
 	{
-		WWW www = new WWW(url);
+		using WWW www = new WWW(url);
 		yield return www;
 		Texture2D texture = www.texture;
 		image.sprite = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), new Vector2(0.5f, 0.5f));

@@ -234,13 +234,31 @@ namespace UnityEngine
         }
     }
 
+    public class MissingReferenceException : Exception
+    {
+        public MissingReferenceException(string message) : base(message)
+        {
+        }
+    }
+
     public class Component : Object
     {
         internal GameObject m_gameObject;
 
         public GameObject gameObject { get { return m_gameObject; } }
 
-        public Transform transform { get { return m_gameObject.transform; } }
+        // As in Unity, a destroyed component's transform can no longer be read.
+        public Transform transform
+        {
+            get
+            {
+                if (m_destroyed)
+                {
+                    throw new MissingReferenceException(GetType().Name + " has been destroyed");
+                }
+                return m_gameObject.transform;
+            }
+        }
 
         public override string name
         {
@@ -609,6 +627,7 @@ namespace UnityEngine
             s_asyncLoad = null;
             s_activeScene = "";
             Physics2D.Clear();
+            AstarPath.Clear();
             LayerMask.s_names.Clear();
             Time.frameCount = 0;
             Time.time = 0f;

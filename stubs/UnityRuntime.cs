@@ -218,7 +218,7 @@ namespace UnityEngine
     /// <summary>
     /// Fetches the bytes of a file:// or loopback URL at once; texture reads a PNG's size.
     /// </summary>
-    public class WWW : CustomYieldInstruction
+    public class WWW : CustomYieldInstruction, IDisposable
     {
         private readonly byte[] m_bytes;
         private readonly string m_url;
@@ -249,6 +249,11 @@ namespace UnityEngine
         }
 
         public override bool keepWaiting { get { return false; } }
+
+        // The bytes are fetched at once, so nothing is left to release.
+        public void Dispose()
+        {
+        }
 
         public Texture2D texture
         {

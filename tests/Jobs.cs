@@ -56,7 +56,11 @@ public class Jobs : Game
         Boot();
         ToCars();
         var panel = Menu.chooseCarPanel;
-        Run("key RightArrow", "wait 1", "tap 2 Confrim", "axis 2 UIHorizontal 1", "wait 0.1", "axis 2 UIHorizontal 0");
+        Run("key RightArrow", "wait 1", "axis 2 UIHorizontal 1", "wait 0.1", "axis 2 UIHorizontal 0");
+        Assert.Equal(-1, ChooseCarPanel.index2P);
+        Run("tap 2 Confrim");
+        Assert.Equal(At(panel.carItems[2].uiObject), At(panel.CarMark2P));
+        Run("axis 2 UIHorizontal 1", "wait 0.1", "axis 2 UIHorizontal 0", "tap 2 Confrim");
         Assert.Equal((1, 3), (ChooseCarPanel.index1P, ChooseCarPanel.index2P));
         Assert.Equal((At(panel.carItems[1].uiObject), At(panel.carItems[3].uiObject)), (At(panel.CarMark1P), At(panel.CarMark2P)));
         var bars = panel.carPerformance1P;
@@ -339,11 +343,14 @@ public class Jobs : Game
         Run("wait 3");
         Assert.True(guide.guideRight.color.a > 0.8f && guide.guideLeft.color.a == 0);
         var effects = PathologicalGames.PoolManager.Pools["Effects"];
-        effects.Spawn("Explosion", Vector3.zero, Quaternion.identity);
-        effects.Spawn("Skull", Vector3.zero, Quaternion.identity);
-        Assert.Equal((true, 1), (Shows("Explosion"), All<FX_AutoDeactive>().Length));
-        Run("wait 1.1");
-        Assert.Equal((false, 0), (Shows("Explosion"), All<FX_AutoDeactive>().Length));
+        for (int i = 0; i < 2; i++)
+        {
+            effects.Spawn("Explosion", Vector3.zero, Quaternion.identity);
+            effects.Spawn("Skull", Vector3.zero, Quaternion.identity);
+            Assert.Equal((true, 1), (Shows("Explosion"), All<FX_AutoDeactive>().Length));
+            Run("wait 1.1");
+            Assert.Equal((false, 0), (Shows("Explosion"), All<FX_AutoDeactive>().Length));
+        }
     }
 
     [Fact]
