@@ -231,7 +231,7 @@ public class MenuScene : MonoBehaviourEx
 					{
 						TSOM.Instance.Analyze("onPageEnd", new AnalyzeParams<string>("首页"));
 						State = "ChooseMap";
-						if ((bool)chooseMapFocusedGO)
+						if (chooseMapFocusedGO)
 						{
 							EventSystem.current.SetSelectedGameObject(chooseMapFocusedGO);
 						}
@@ -270,7 +270,7 @@ public class MenuScene : MonoBehaviourEx
 				{
 					chooseCarPanel.gameObject.SetActive(value: false);
 					State = "ChooseMap";
-					if ((bool)chooseMapFocusedGO)
+					if (chooseMapFocusedGO)
 					{
 						EventSystem.current.SetSelectedGameObject(chooseMapFocusedGO);
 					}
@@ -485,7 +485,7 @@ public class MenuScene : MonoBehaviourEx
 			if (stateBeforeBuy == "ChooseMap")
 			{
 				chooseMapPanel.gameObject.SetActive(value: true);
-				if ((bool)chooseMapFocusedGO)
+				if (chooseMapFocusedGO)
 				{
 					EventSystem.current.SetSelectedGameObject(chooseMapFocusedGO);
 				}
@@ -494,7 +494,7 @@ public class MenuScene : MonoBehaviourEx
 			else if (stateBeforeBuy == "ChooseCar")
 			{
 				chooseCarPanel.gameObject.SetActive(value: true);
-				if ((bool)chooseCarFocusedGO)
+				if (chooseCarFocusedGO)
 				{
 					EventSystem.current.SetSelectedGameObject(chooseCarFocusedGO);
 				}
