@@ -8,8 +8,7 @@ public class Preloader : MonoBehaviour
     private void Awake()
     {
         Screen.fullScreen = false;
-        // -1 is SleepTimeout.NeverSleep, which keeps the screen on during play.
-        Screen.sleepTimeout = -1;
+        Screen.sleepTimeout = SleepTimeout.NeverSleep;
         GameApp.GetInstance().Init();
         TSOMCallback.InitCallback();
         string wasOutrightPurchase = TSOM.Instance.GetMetaData("OutrightPurchase");
