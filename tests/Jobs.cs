@@ -6,11 +6,11 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// One test a job of shared/GAME.md, started as the program starts it.
+// One test a job, started as the program starts it.
 public class Jobs : Game
 {
     [Fact]
-    public void J01_Boot_ParkFreeMetadataReadMenuOpens()
+    public void Boot_ParkFreeMetadataReadMenuOpens()
     {
         Boot();
         Run("wait 0.1");
@@ -22,7 +22,7 @@ public class Jobs : Game
     }
 
     [Fact]
-    public void J02_Menu_ConfirmInBackOutEscapeTwiceQuits()
+    public void Menu_ConfirmInBackOutEscapeTwiceQuits()
     {
         Boot();
         ToMaps();
@@ -40,7 +40,7 @@ public class Jobs : Game
     }
 
     [Fact]
-    public void J03_MapChoice_FreeOpensCarsLockedOpensBuyPage()
+    public void MapChoice_FreeOpensCarsLockedOpensBuyPage()
     {
         Boot();
         ToCars();
@@ -51,7 +51,7 @@ public class Jobs : Game
     }
 
     [Fact]
-    public void J04_CarChoice_MarkersBarsBackSubmitSecondVisit()
+    public void CarChoice_MarkersBarsBackSubmitSecondVisit()
     {
         Boot();
         ToCars();
@@ -80,7 +80,7 @@ public class Jobs : Game
     }
 
     [Fact]
-    public void J05_BuyPage_ShowsMapAndPriceAsksProductsBackReturns()
+    public void BuyPage_ShowsMapAndPriceAsksProductsBackReturns()
     {
         Boot();
         ToCars("Iceland");
@@ -98,7 +98,7 @@ public class Jobs : Game
     }
 
     [Fact]
-    public void J06_Loading_ChosenPreviewWhileBarFillsThenMap()
+    public void Loading_ChosenPreviewWhileBarFillsThenMap()
     {
         Boot();
         Pay("MAP_SCIFI");
@@ -116,7 +116,7 @@ public class Jobs : Game
     [Theory]
     [InlineData("Island", 1f, 1f, 1.2f)]
     [InlineData("Iceland", 1.2f, 1.2f, 1f)]
-    public void J07_MatchSetup_CarsPlayersTuningCountdownTimer(string map, float speed, float turn, float impact)
+    public void MatchSetup_CarsPlayersTuningCountdownTimer(string map, float speed, float turn, float impact)
     {
         Boot();
         Pay("MAP_" + map.ToUpperInvariant());
@@ -137,7 +137,7 @@ public class Jobs : Game
     }
 
     [Fact]
-    public void J08_Driving_PlayerAfterBlinkBotsToFlag()
+    public void Driving_PlayerAfterBlinkBotsToFlag()
     {
         Boot();
         Play();
@@ -163,7 +163,7 @@ public class Jobs : Game
     }
 
     [Fact]
-    public void J09_Bumping_PushKillCreditRespawnBlink()
+    public void Bumping_PushKillCreditRespawnBlink()
     {
         Boot();
         Play();
@@ -185,7 +185,7 @@ public class Jobs : Game
 
     // The other cars are held still (blocked), so that only the cars under test reach the flag.
     [Fact]
-    public void J10_Flag_HeldThreeSecondsScoresDeathDropsIt()
+    public void Flag_HeldThreeSecondsScoresDeathDropsIt()
     {
         Boot();
         Play();
@@ -221,7 +221,7 @@ public class Jobs : Game
     [InlineData("Iceland", "IceBall", "IceCrash")]
     [InlineData("SciFi", "Laser", null)]
     [InlineData("Island", null, "Fall")]
-    public void J11_Hazards_WarnThenHitEdgesKill(string map, string hazard, string edgeDeath)
+    public void Hazards_WarnThenHitEdgesKill(string map, string hazard, string edgeDeath)
     {
         Boot();
         Pay("MAP_" + map.ToUpperInvariant());
@@ -246,7 +246,7 @@ public class Jobs : Game
     }
 
     [Fact]
-    public void J12_Hud_TimeInfoMarkPopupsLastTenSeconds()
+    public void Hud_TimeInfoMarkPopupsLastTenSeconds()
     {
         Boot();
         Play();
@@ -272,7 +272,7 @@ public class Jobs : Game
     }
 
     [Fact]
-    public void J13_Results_BoardPhonesHazardsRestBackTwice()
+    public void Results_BoardPhonesHazardsRestBackTwice()
     {
         Boot(true);
         Run("wait 0.5", "join 1 Alice", "join 2 Bob");
@@ -294,7 +294,7 @@ public class Jobs : Game
     }
 
     [Fact]
-    public void J14_PhonePlayers_TakeCarsInRoundLeaveHandsBackRejoin()
+    public void PhonePlayers_TakeCarsInRoundLeaveHandsBackRejoin()
     {
         Boot(true);
         Run("wait 0.5", "join 1 Alice");
@@ -312,7 +312,7 @@ public class Jobs : Game
     }
 
     [Fact]
-    public void J15_TvRemoteKeys_DriveRemoteButtons()
+    public void TvRemoteKeys_DriveRemoteButtons()
     {
         Boot();
         Run("wait 0.5", "key Space", "wait 0.5");
@@ -328,7 +328,7 @@ public class Jobs : Game
     }
 
     [Fact]
-    public void J16_Effects_StripsPreviewsGuideEffectsEnd()
+    public void Effects_StripsPreviewsGuideEffectsEnd()
     {
         Boot();
         Run("wait 1.1");
@@ -354,7 +354,7 @@ public class Jobs : Game
     }
 
     [Fact]
-    public void J17_PaidMap_OnlyItUnlocksAndStaysAfterReload()
+    public void PaidMap_OnlyItUnlocksAndStaysAfterReload()
     {
         Boot();
         ToCars("Iceland");
@@ -370,7 +370,7 @@ public class Jobs : Game
     }
 
     [Fact]
-    public void J18_HelperLibrary()
+    public void HelperLibrary()
     {
         var s = new StringBuilder("x");
         s.AppendPositiveInt(120);
